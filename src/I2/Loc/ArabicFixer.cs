@@ -1,0 +1,6 @@
+using UnityEngine;
+using ArabicSupport;
+
+namespace I2.Loc
+{
+}
