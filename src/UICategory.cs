@@ -173,6 +173,7 @@ public class UICategory : MonoBehaviour {
 		}
 
 		UpdateGemBtn ();
+		SetStoreBtn ();
 	}
 
 	#endregion

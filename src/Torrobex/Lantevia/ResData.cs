@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Torrobex.Lantevia
@@ -41,6 +42,9 @@ namespace Torrobex.Lantevia
 	[Serializable]
 	public class ResData
 	{
+		public int code;
+		public List<Notification> notifications;
+
 		// Query subscribed
 		public string subsResStat;
 		public string transType;
