@@ -120,7 +120,7 @@ namespace UnityEngine
 				var found = new List<FieldInfo>();
 				for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 					found.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly && Serializable(f.FieldType)));
+						.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && Serializable(f.FieldType)));
 				fields[type] = list = found.ToArray();
 			}
 			return list;
@@ -143,7 +143,7 @@ namespace UnityEngine
 		}
 
 		// A game script's Component or GameObject field left out of a prefab is wired to the child
-		// named after it, made blank where there is none.
+		// (or descendant) named after it, made blank where there is none.
 		internal static void Fill(object target, JObject json, GameObject owner)
 		{
 			foreach (FieldInfo f in Fields(target.GetType()))
@@ -154,10 +154,17 @@ namespace UnityEngine
 				else if (owner != null && target.GetType().Assembly != typeof(Object).Assembly && f.GetValue(target) == null
 					&& (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType)))
 				{
-					Transform child = owner.transform.Find(f.Name);
+					Transform child = Descendant(owner.transform, f.Name);
 					f.SetValue(target, Part(child != null ? child.gameObject : Resources.Prefab(new JObject(), f.Name, owner.transform), f.FieldType));
 				}
 			}
+		}
+
+		static Transform Descendant(Transform parent, string name)
+		{
+			foreach (Transform t in parent)
+				if ((t.name == name ? t : Descendant(t, name)) is Transform found) return found;
+			return null;
 		}
 
 		static Object Part(GameObject go, Type type)
