@@ -11,17 +11,11 @@ public class JobTests
 	const string Locked = "UICategory/lockedSVParent/UICategoryEntry(Clone)";
 	const string Card = "UIGameSolo/cardGuessParent/UICardGuess(Clone)";
 
-	static string[] Titles(string list)
-	{
-		return Play.Find("UICategory/" + list).GetComponentsInChildren<UnityEngine.UI.Text>(true)
-			.Where(t => t.name == "title").Select(t => t.text).ToArray();
-	}
-
 	[Fact]
 	public void TheGameStartsOnThePartyCategories()
 	{
 		Play.Start();
-		string[] shown = new[] { "featuredSVParent", "unlockedSVParent", "lockedSVParent" }.SelectMany(Titles).ToArray();
+		string[] shown = new[] { "featuredSVParent", "unlockedSVParent", "lockedSVParent" }.SelectMany(Play.Titles).ToArray();
 		Assert.True(UIMgr.IsOpen("UICategory"));
 		Assert.Equal(CategoriesConfig.Instance.categories.Select(c => c.name).OrderBy(n => n), shown.OrderBy(n => n));
 		Assert.Equal("0", Play.Text("UICategory/LabelGem"));
@@ -47,8 +41,8 @@ public class JobTests
 		Assert.Equal("Not enough Gems to unlock Jobs.", Play.Text("UIMsgBoxOK/textMessage"));
 		Play.Run("send UIMsgBoxOK OnButtonClick", "activate UICategory/UICheat on", "send UICategory/UICheat OnIncGems 130",
 			"send " + Locked + " OnPick", "send UIMsgBoxYesNo OnButtonYes", "wait 0.5");
-		Assert.Empty(Titles("lockedSVParent"));
-		Assert.Contains("Jobs", Titles("unlockedSVParent"));
+		Assert.Empty(Play.Titles("lockedSVParent"));
+		Assert.Contains("Jobs", Play.Titles("unlockedSVParent"));
 		Assert.Equal("30", Play.Text("UICategory/LabelGem"));
 	}
 
@@ -219,13 +213,15 @@ public class JobTests
 	[Fact]
 	public void FacebookLinksOnceAcrossPlayers()
 	{
-		Play.Start();
-		Play.EnterMIN(Play.NewMIN());
-		Play.Run("activate UILantevia/facebook on", "send UILantevia/facebook OnBtnFB", "wait 1");
+		void LinkAsANewPlayer()
+		{
+			Play.Start();
+			Play.EnterMIN(Play.NewMIN());
+			Play.Run("activate UILantevia/facebook on", "send UILantevia/facebook OnBtnFB", "wait 1");
+		}
+		LinkAsANewPlayer();
 		Assert.Equal(FBHelper.CurrentUser.userId, LanteviaSDK.GetFBID());
-		Play.Start();
-		Play.EnterMIN(Play.NewMIN());
-		Play.Run("activate UILantevia/facebook on", "send UILantevia/facebook OnBtnFB", "wait 1");
+		LinkAsANewPlayer();
 		Assert.Equal("Mobile number already linked to a facebook profile.", Play.Text("UIMsgBoxOK/textMessage"));
 		Assert.Null(LanteviaSDK.GetFBID());
 	}
@@ -271,7 +267,7 @@ public class JobTests
 			"send " + Locked + " OnPick", "send UIMsgBoxYesNo OnButtonYes");
 		Play.Start(newInstall: false);
 		Assert.Equal("50", Play.Text("UICategory/LabelGem"));
-		Assert.Contains("Jobs", Titles("unlockedSVParent"));
+		Assert.Contains("Jobs", Play.Titles("unlockedSVParent"));
 		Assert.Equal(min, LanteviaSDK.GetPlayerID());
 	}
 

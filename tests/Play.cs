@@ -70,6 +70,12 @@ static class Play
 
 	public static string Text(string path) { return Find(path).GetComponent<Text>().text; }
 
+	/// <summary>The category titles in one of UICategory's lists.</summary>
+	public static string[] Titles(string list)
+	{
+		return Find("UICategory/" + list).GetComponentsInChildren<Text>(true).Where(t => t.name == "title").Select(t => t.text).ToArray();
+	}
+
 	public static string NewMIN() { return "0917" + (1000000 + Environment.ProcessId % 1000 * 1000 + ++players); }
 
 	/// <summary>Opens the gate from the solo tab and registers a MIN up to its SMS code.</summary>

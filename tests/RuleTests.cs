@@ -170,11 +170,6 @@ public class RuleTests
 		Assert.Equal("", Play.Text("UILantevia/subscribe/errorMsgText"));
 	}
 
-	static string[] Titles(string list)
-	{
-		return Play.Find("UICategory/" + list).GetComponentsInChildren<Text>(true).Where(t => t.name == "title").Select(t => t.text).ToArray();
-	}
-
 	[Fact]
 	public void UICategoryPlacesFeaturedBeforeUnlockedAndTheRestLocked()
 	{
@@ -183,9 +178,9 @@ public class RuleTests
 		try
 		{
 			Play.Start();
-			Assert.Equal(new[] { "Animals", "Remote" }, Titles("featuredSVParent"));
-			Assert.Equal(new[] { "Food", "Sports" }, Titles("unlockedSVParent"));
-			Assert.Equal(new[] { "Jobs" }, Titles("lockedSVParent"));
+			Assert.Equal(new[] { "Animals", "Remote" }, Play.Titles("featuredSVParent"));
+			Assert.Equal(new[] { "Food", "Sports" }, Play.Titles("unlockedSVParent"));
+			Assert.Equal(new[] { "Jobs" }, Play.Titles("lockedSVParent"));
 		}
 		finally
 		{

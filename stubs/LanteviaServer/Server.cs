@@ -80,11 +80,6 @@ namespace LanteviaServer
 			}) { IsBackground = true }.Start();
 		}
 
-		public void Stop()
-		{
-			listener.Close();
-		}
-
 		void Handle(HttpListenerContext ctx)
 		{
 			string[] segments = ctx.Request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries);

@@ -100,7 +100,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-		static readonly object Skip = new object();
 
 		internal static Type FindType(string name)
 		{

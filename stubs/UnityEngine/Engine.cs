@@ -19,9 +19,6 @@ namespace UnityEngine
 		/// <summary>Builds the named scene; SceneManager.LoadScene calls it after clearing the old one.</summary>
 		public static Action<string> SceneBuilder;
 
-		/// <summary>Exceptions that scripts threw, logged as the engine logs them.</summary>
-		public static readonly List<Exception> Errors = new List<Exception>();
-
 		public static int frameCount { get; private set; }
 
 		public static IEnumerable<GameObject> Roots { get { return roots.ToArray(); } }
@@ -60,7 +57,6 @@ namespace UnityEngine
 		{
 			foreach (var g in roots.ToArray()) Destroy(g);
 			coroutines.Clear();
-			Errors.Clear();
 			Time.time = 0;
 			frameCount = 0;
 			Input.acceleration = Vector3.zero;
@@ -273,7 +269,6 @@ namespace UnityEngine
 
 		static void Report(Exception e)
 		{
-			Errors.Add(e);
 			Console.WriteLine(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 		}
 	}
