@@ -72,7 +72,10 @@ public static class Host
 				string arg = string.Join(" ", w.Skip(3));
 				target.SendMessage(method, arg.Length == 0 ? null : int.TryParse(arg, out int n) ? n : (object)arg);
 				break;
-			case "click": target.GetComponent<Button>().onClick.Invoke(); break;
+			case "click":
+				Button button = target.GetComponent<Button>();
+				if (button != null && Interactable(button) && Shown(target)) button.onClick.Invoke();
+				break;
 			case "type": target.GetComponent<InputField>().text = rest; break;
 			case "toggle": target.GetComponent<Toggle>().isOn = rest == "on"; break;
 			case "activate": target.SetActive(rest == "on"); break;
@@ -82,6 +85,23 @@ public static class Host
 	}
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	// As in Unity, a button takes taps only while it and every CanvasGroup above it are interactable.
+	static bool Interactable(Button button)
+	{
+		for (Transform t = button.transform; t != null; t = t.parent)
+			if (t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.interactable) return false;
+		return button.interactable;
+	}
+
+	// Shown as `show` lists it: active, under a Canvas, and no Canvas above it disabled.
+	static bool Shown(GameObject g)
+	{
+		bool underCanvas = false;
+		for (Transform t = g.transform; t != null; t = t.parent)
+			if (t.GetComponent<Canvas>() is Canvas canvas && !(underCanvas = canvas.enabled)) return false;
+		return underCanvas && g.activeInHierarchy;
+	}
 
 	// Pointer down, a drag a quarter of the screen up or down, pointer up.
 	static void Swipe(EventTrigger trigger, int direction)
@@ -138,7 +158,7 @@ public static class Host
 		if (g.GetComponent<Text>() is Text text) s += " \"" + text.text + "\"";
 		if (g.GetComponent<InputField>() is InputField input) s += " [input \"" + input.text + "\"]";
 		if (g.GetComponent<Toggle>() is Toggle toggle) s += toggle.isOn ? " [on]" : " [off]";
-		if (g.GetComponent<Button>() is Button button) s += button.interactable ? " [button]" : " [button disabled]";
+		if (g.GetComponent<Button>() is Button button) s += Interactable(button) ? " [button]" : " [button disabled]";
 		return s;
 	}
 }

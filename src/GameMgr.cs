@@ -56,12 +56,15 @@ public class GameMgr : MonoBehaviour, IRestarter {
 	}
 
 	public void OpenRegGate () {
-		if (PlayerData.HasPassedGate ("UILantevia")) {
+		if (PlayerData.HasPassedGate ("UILantevia") && LanteviaSDK.IsSubscribed ()) {
 			return;
 		}
 		Canvas c = UIMgr.Open ("UILantevia");
 		if (c != null) {
-			c.GetComponent<UILantevia> ().OnExit += () => PlayerData.PassGate ("UILantevia");
+			c.GetComponent<UILantevia> ().OnExit += () => {
+				PlayerData.PassGate ("UILantevia");
+				RefreshCategoryGemsButton ();
+			};
 		}
 	}
 
@@ -134,6 +137,7 @@ public class GameMgr : MonoBehaviour, IRestarter {
 	}
 
 	private void CloseGame () {
+		AudioHelper.ToggleTimeLowLoop (false);
 		if (UIMgr.IsOpen ("UIGame")) {
 			UIMgr.CloseImmediate ("UIGame");
 		}

@@ -60,6 +60,9 @@ public static class PlayerData {
 	}
 
 	public static void PassGate (string gate) {
+		if (HasPassedGate (gate)) {
+			return;
+		}
 		Get ().gates.Add (gate);
 		Changed ();
 	}

@@ -309,7 +309,7 @@ public class UIGame : MonoBehaviour {
 	private IEnumerator WaitForehead () {
 		yield return new WaitForSeconds (0.5f);
 
-		VideoCaptureMgr.Instance.StartRecording();
+		SetupCamera ();
 
 		OrientationMgr om = OrientationMgr.Instance;
 		if (om == null) {

@@ -81,14 +81,14 @@ static class Play
 	/// <summary>Opens the gate from the solo tab and registers a MIN up to its SMS code.</summary>
 	public static void EnterMIN(string min)
 	{
-		Run("send UICategory OnSinglePlayerTab", "wait 1",
-			"type UILantevia/enterMIN/input " + min, "send UILantevia/enterMIN OnBtnSubmit", "wait 1");
+		Run("click UICategory/soloBtnInactive", "wait 1",
+			"type UILantevia/enterMIN/input " + min, "click UILantevia/enterMIN/btnSubmit", "wait 1");
 	}
 
 	public static void EnterCode(string code)
 	{
 		Run("type UILantevia/enterVCode/input " + code, "toggle UILantevia/enterVCode/tglAgree on",
-			"send UILantevia/enterVCode OnBtnSubmit", "wait 1");
+			"click UILantevia/enterVCode/btnSubmit", "wait 1");
 	}
 
 	/// <summary>Registers a new player through the gate, which then closes.</summary>
@@ -100,13 +100,12 @@ static class Play
 		return min;
 	}
 
-	/// <summary>A registered player whose gate was reset opens it again: the subscribe screen.</summary>
+	/// <summary>A registered, unpaid player who chooses Solo again: the gate opens on the subscribe screen.</summary>
 	public static void OpenSubscribeScreen()
 	{
 		Start();
 		Register();
-		Run("activate UICategory/UICheat on", "send UICategory/UICheat OnResetGates", "send UICategory OnMultiplayerTab",
-			"send UICategory OnSinglePlayerTab", "wait 1");
+		Run("click UICategory/partyBtnInactive", "click UICategory/soloBtnInactive", "wait 1");
 	}
 
 	public static void Set(object target, string field, object value)

@@ -32,8 +32,9 @@ namespace LanteviaServer
 			public List<object> notifications = new List<object>();
 		}
 
-		public const string DefaultUsername = "game";
-		public const string DefaultPassword = "devpass";
+		// The game's sign-in, as in src/Resources/LanteviaConfig.json.
+		const string username = "game";
+		const string password = "devpass";
 		static readonly string[] telcoPrefixes = { "0917", "0918", "0919", "0920" };
 		static readonly byte[] blankPng = Convert.FromBase64String(
 			"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
@@ -45,7 +46,6 @@ namespace LanteviaServer
 		public readonly Dictionary<string, string> SmsCodes = new Dictionary<string, string>();
 
 		readonly int port;
-		readonly string username, password;
 		readonly HttpListener listener = new HttpListener();
 		readonly object gate = new object();
 		readonly HashSet<string> tokens = new HashSet<string>();
@@ -53,11 +53,9 @@ namespace LanteviaServer
 		readonly Dictionary<string, string> fbLinks = new Dictionary<string, string>();
 		readonly Random random = new Random();
 
-		public Server(int port, string username = DefaultUsername, string password = DefaultPassword)
+		public Server(int port)
 		{
 			this.port = port;
-			this.username = username;
-			this.password = password;
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		}
 
@@ -169,8 +167,8 @@ namespace LanteviaServer
 			}
 			else if (action == "inappsub")
 			{
-				code = Paid ? Code.InAppSubSuccess : Code.InAppSubFail;
-				if (Paid && player != null)
+				code = Paid && player != null ? Code.InAppSubSuccess : Code.InAppSubFail;
+				if (code == Code.InAppSubSuccess)
 					player.notifications.Add(new { attachment_code = "gem", attachment_quantity = 50 });
 			}
 			else if (action == "redeem")

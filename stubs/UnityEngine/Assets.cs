@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's assets and serialization (it is not rebuilt here): Resources
-// reads the game's JSON prefabs and assets from src/Resources (format in shared/PLAN.md),
+// reads the game's JSON prefabs and assets from src/Resources (format in README.md),
 // JsonUtility and Instantiate copy serialized fields as the engine does, missing art is a blank
 // placeholder, and WWW does a plain HTTP request.
 using System;
@@ -11,10 +11,11 @@ using System.Net.Http;
 using System.Reflection;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
-	public class TextAsset : Object
+	internal class TextAsset : Object
 	{
 		public string text { get; internal set; }
 	}
@@ -22,7 +23,6 @@ namespace UnityEngine
 	public class ResourceRequest : YieldInstruction
 	{
 		public Object asset { get; internal set; }
-		public bool isDone { get { return true; } }
 	}
 
 	public static class Resources
@@ -204,7 +204,13 @@ namespace UnityEngine
 				return dict;
 			}
 			object value = Activator.CreateInstance(type, true);
-			Fill(value, (JObject)token, null);
+			if (value is UnityEventBase persistent)
+			{
+				persistent.m_Calls = token.Select(t => (string)t).ToList();
+				persistent.m_Target = owner;
+			}
+			else
+				Fill(value, (JObject)token, null);
 			return value;
 		}
 
@@ -255,7 +261,6 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1;
 		public bool loop;
 
 		public bool isPlaying { get; private set; }
@@ -314,16 +319,16 @@ namespace UnityEngine
 		public bool isFrontFacing;
 	}
 
-	/// <summary>The stand-in device has no camera.</summary>
+	/// <summary>The stand-in device has one front-facing camera; Play and Stop print one line each.</summary>
 	public class WebCamTexture : Texture
 	{
-		public static WebCamDevice[] devices { get { return new WebCamDevice[0]; } }
+		public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Front Camera", isFrontFacing = true } }; } }
 
 		public WebCamTexture(string deviceName) { name = deviceName; }
 
-		public void Play() { }
+		public void Play() { Console.WriteLine("[camera] play " + name); }
 
-		public void Stop() { }
+		public void Stop() { Console.WriteLine("[camera] stop " + name); }
 	}
 
 	public class WWWForm
@@ -339,7 +344,7 @@ namespace UnityEngine
 		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly byte[] bytes;
 
-		public string url { get; }
+		readonly string url;
 		public bool isDone { get; }
 		public string error { get; }
 

@@ -21,11 +21,12 @@ namespace UnityEngine
 	[Serializable]
 	public struct Vector3
 	{
-		public float x, y, z;
+		internal float x, y;
+		public float z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
-		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
+		internal static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 
 		public override string ToString()
@@ -37,7 +38,7 @@ namespace UnityEngine
 	[Serializable]
 	public struct Quaternion
 	{
-		public float x, y, z, w;
+		internal float x, y, z, w;
 
 		/// <summary>The rotation of the given Euler angles in radians (z, then x, then y).</summary>
 		public static Quaternion EulerAngles(Vector3 euler)
@@ -58,15 +59,9 @@ namespace UnityEngine
 	[Serializable]
 	public struct Rect
 	{
-		public float x, y, width, height;
+		public float width;
 
-		public Rect(float x, float y, float width, float height)
-		{
-			this.x = x;
-			this.y = y;
-			this.width = width;
-			this.height = height;
-		}
+		public Rect(float x, float y, float width, float height) { this.width = width; }
 	}
 
 	/// <summary>The stand-in scene has no camera.</summary>
@@ -103,7 +98,7 @@ namespace UnityEngine
 	/// </summary>
 	public class Animator : Behaviour
 	{
-		public Dictionary<string, List<string>> events = new Dictionary<string, List<string>>();
+		[SerializeField] internal Dictionary<string, List<string>> events = new Dictionary<string, List<string>>();
 
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		readonly List<(string name, int frame)> pending = new List<(string, int)>();
@@ -141,7 +136,7 @@ namespace UnityEngine
 			pending.RemoveAll(p => p.frame < Engine.frameCount);
 			foreach (var p in due)
 				if (events.TryGetValue(p.name, out List<string> methods))
-					foreach (string m in methods) gameObject.SendMessageUpwards(m, SendMessageOptions.DontRequireReceiver);
+					foreach (string m in methods) gameObject.SendMessageUpwards(m);
 			if (parameters.TryGetValue("Open", out object open))
 			{
 				string target = (bool)open ? "Open" : "Close";
@@ -157,7 +152,32 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
-	public class UnityEvent
+	/// <summary>
+	/// The persistent calls set in the editor, read from a prefab's JSON as "Method" or "Method arg": each
+	/// calls the method on the nearest script that has it, on the event's object or its parents. Listeners
+	/// added in code run after them.
+	/// </summary>
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		[SerializeField] internal List<string> m_Calls = new List<string>();
+		[SerializeField] internal GameObject m_Target;
+
+		protected void InvokePersistent()
+		{
+			foreach (string call in m_Calls)
+			{
+				string[] p = call.Split(' ', 2);
+				object arg = p.Length < 2 ? null : int.TryParse(p[1], out int n) ? n : (object)p[1];
+				bool received = false;
+				for (Transform t = m_Target.transform; !received && t != null; t = t.parent)
+					received = t.gameObject.Receive(p[0], arg);
+				if (!received) Console.WriteLine("Error: " + call + " has no receiver above " + m_Target.name);
+			}
+		}
+	}
+
+	public class UnityEvent : UnityEventBase
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 
@@ -165,11 +185,12 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			InvokePersistent();
 			foreach (UnityAction call in listeners.ToArray()) call();
 		}
 	}
 
-	public class UnityEvent<T0>
+	public class UnityEvent<T0> : UnityEventBase
 	{
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
@@ -177,6 +198,7 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
+			InvokePersistent();
 			foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0);
 		}
 	}
@@ -191,7 +213,7 @@ namespace UnityEngine.UI
 
 	public class Image : MonoBehaviour
 	{
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+		public enum FillMethod { Horizontal, Radial360 }
 
 		public Sprite sprite;
 		public float fillAmount = 1;
@@ -207,6 +229,7 @@ namespace UnityEngine.UI
 
 	public class Button : MonoBehaviour
 	{
+		[Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
 
 		public bool interactable = true;
@@ -215,12 +238,44 @@ namespace UnityEngine.UI
 
 	public class InputField : MonoBehaviour
 	{
-		public string text = string.Empty;
+		[Serializable]
+		internal class OnChangeEvent : UnityEvent<string> { }
+
+		[SerializeField] string m_Text = string.Empty;
+		[SerializeField] internal OnChangeEvent onValueChanged = new OnChangeEvent();
+
+		/// <summary>Fires onValueChanged when it changes.</summary>
+		public string text
+		{
+			get { return m_Text; }
+			set
+			{
+				if (m_Text == value) return;
+				m_Text = value;
+				onValueChanged.Invoke(value);
+			}
+		}
 	}
 
 	public class Toggle : MonoBehaviour
 	{
-		public bool isOn;
+		[Serializable]
+		internal class ToggleEvent : UnityEvent<bool> { }
+
+		[SerializeField] bool m_IsOn;
+		[SerializeField] internal ToggleEvent onValueChanged = new ToggleEvent();
+
+		/// <summary>Fires onValueChanged when it changes.</summary>
+		public bool isOn
+		{
+			get { return m_IsOn; }
+			set
+			{
+				if (m_IsOn == value) return;
+				m_IsOn = value;
+				onValueChanged.Invoke(value);
+			}
+		}
 	}
 
 	public class ScrollRect : MonoBehaviour

@@ -19,7 +19,7 @@ namespace UnityEngine
 		/// <summary>Builds the named scene; SceneManager.LoadScene calls it after clearing the old one.</summary>
 		public static Action<string> SceneBuilder;
 
-		public static int frameCount { get; private set; }
+		internal static int frameCount { get; private set; }
 
 		public static IEnumerable<GameObject> Roots { get { return roots.ToArray(); } }
 
@@ -276,7 +276,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; internal set; }
-		public static float deltaTime { get; set; } = 1f / 30;
+		public static float deltaTime { get; } = 1f / 30;
 	}
 
 	public enum KeyCode { Escape = 27, UpArrow = 273, DownArrow = 274 }
@@ -315,7 +315,7 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int height { get; set; } = 1600;
+		public static int height { get; } = 1600;
 		public static int sleepTimeout { get; set; }
 	}
 

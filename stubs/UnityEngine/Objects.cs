@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
+	public enum HideFlags { HideAndDontSave = 61 }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
@@ -50,8 +50,6 @@ namespace UnityEngine
 			if (go != null) go.transform.Root().gameObject.kept = true;
 		}
 
-		public static Object Instantiate(Object original) { return Engine.Clone(original); }
-
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
 	}
 
@@ -62,7 +60,7 @@ namespace UnityEngine
 		internal bool isAsset;
 		internal bool kept;
 
-		public string tag = "Untagged";
+		internal string tag = "Untagged";
 
 		public Transform transform { get; }
 
@@ -104,7 +102,7 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		public Component AddComponent(Type type)
+		internal Component AddComponent(Type type)
 		{
 			if (typeof(Transform).IsAssignableFrom(type)) return transform;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -117,7 +115,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 
-		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
+		internal Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 
@@ -140,16 +138,23 @@ namespace UnityEngine
 			SendMessage(methodName, null, options);
 		}
 
+		/// <summary>Reaches no inactive object.</summary>
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			if (!(activeInHierarchy && Receive(methodName, value)) && options == SendMessageOptions.RequireReceiver)
+				Console.WriteLine("Error: SendMessage " + methodName + " has no receiver on " + name);
+		}
+
+		// Calls the method on each of this object's scripts that has it; false where none has.
+		internal bool Receive(string methodName, object value)
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
 				if (c is MonoBehaviour && Engine.Call(c, methodName, value)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Console.WriteLine("Error: SendMessage " + methodName + " has no receiver on " + name);
+			return received;
 		}
 
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
+		internal void SendMessageUpwards(string methodName)
 		{
 			for (Transform t = transform; t != null; t = t.parentTransform)
 				t.gameObject.SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
@@ -173,8 +178,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 	}
 
@@ -185,6 +188,8 @@ namespace UnityEngine
 
 		public Vector3 localScale = Vector3.one;
 		public Quaternion rotation;
+
+		public Transform parent { get { return parentTransform; } }
 
 		internal Transform Root() { return parentTransform == null ? this : parentTransform.Root(); }
 
@@ -303,7 +308,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public readonly Type type;
+		internal readonly Type type;
 
 		public RequireComponent(Type type) { this.type = type; }
 	}
