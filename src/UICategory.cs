@@ -109,10 +109,10 @@ public class UICategory : MonoBehaviour {
 		// remote categories plus local categories (solo)
 		categoriesCopySolo.AddRange (CategoriesConfig.remoteCategoriesSolo);
 
-		if (categoriesCopy == null || categoriesCopy.Count <= 0) {
+		if (isMultiplayer && (categoriesCopy == null || categoriesCopy.Count <= 0)) {
 			return;
 		}
-		if (categoriesCopySolo == null || categoriesCopySolo.Count <= 0) {
+		if (!isMultiplayer && (categoriesCopySolo == null || categoriesCopySolo.Count <= 0)) {
 			return;
 		}
 

@@ -1,8 +1,8 @@
 /*
- * Builds a debug panel that, on each enable, creates one button for every usable path in
- * UIListConfig, labels it with the path's last segment and opens that screen through UIMgr on
- * click. The other public handlers pass gem and gate changes straight to PlayerData, or open the
- * mystery box screen with or without a debug flag and then hide the panel.
+ * Builds a debug panel that, on each enable, replaces its screen buttons with one button for every
+ * usable path in UIListConfig, labels it with the path's last segment and opens that screen
+ * through UIMgr on click. The other public handlers pass gem and gate changes straight to
+ * PlayerData, or open the mystery box screen with or without a debug flag and then hide the panel.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,6 +36,9 @@ public class UICheat : MonoBehaviour
         var listConfig = UIListConfig.Instance;
         if (listConfig == null)
             return;
+
+        foreach (Transform child in buttonsParent)
+            Destroy(child.gameObject);
 
         foreach (var path in listConfig.paths)
         {

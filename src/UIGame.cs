@@ -150,6 +150,9 @@ public class UIGame : MonoBehaviour {
 		currentGuess = null;
 
 		hasPlayedSFX = false;
+		wasCorrect = false;
+		wasPass = false;
+		doChangeQuestion = false;
 
 		// make sure all audio is off
 		//

@@ -443,11 +443,11 @@ public class UIGameSolo : MonoBehaviour
 	#region Swiping-related methods
 	public void OnPointerDown(PointerEventData data)
 	{
+		startDrag = data.position;
+		scaledDistanceThreshhold = (dragDistanceThreshhold / 1600f) * Screen.height;
 		if (doCheckInput == false) {
 			return;
 		}
-		startDrag = data.position;
-		scaledDistanceThreshhold = (dragDistanceThreshhold / 1600f) * Screen.height;
 	}
 
 	public void OnDrag(PointerEventData data)

@@ -217,7 +217,7 @@ public class UIMysteryBoxOpen : MonoBehaviour
 			yield break;
 		}
 
-		WWW downloader = new WWW(url);
+		using WWW downloader = new WWW(url);
 
 		while (!downloader.isDone) {
 			yield return null;

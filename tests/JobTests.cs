@@ -3,6 +3,7 @@ using System.Linq;
 using Torrobex.Game;
 using Torrobex.Lantevia;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class JobTests
@@ -142,7 +143,18 @@ public class JobTests
 			}
 			Play.Run(Swipe(false), "wait 0.3");
 			Assert.True(Play.Visible("UIGameSolo/setWrong"));
+			// A finger put down while the next card comes in, and lifted where it was, answers nothing.
+			void Touch(EventTriggerType type)
+			{
+				foreach (var e in Play.Find("UIGameSolo/touchTrigger").GetComponent<EventTrigger>().triggers.Where(e => e.eventID == type).ToArray())
+					e.callback.Invoke(new PointerEventData { position = new Vector2(0, Screen.height * 0.75f) });
+			}
+			Touch(EventTriggerType.PointerDown);
 			Play.Run("wait 1");
+			GameObject entered = Play.Find(Card);
+			Touch(EventTriggerType.PointerUp);
+			Play.Run("wait 1");
+			Assert.Same(entered, Play.Find(Card));
 			for (int i = 0; i < 3; i++)
 			{
 				Assert.False(Play.Find(Card + "/boxIcon").activeSelf);
@@ -222,7 +234,7 @@ public class JobTests
 	{
 		Play.OpenSubscribeScreen();
 		Play.Server.Paid = true;
-		Play.Run("click UILantevia/subscribe/BtnInApp", "wait 1");
+		Play.Run("click UILantevia/subscribeInApp/BtnInApp", "wait 1");
 		Assert.True(LanteviaSDK.IsSubscribed());
 		Play.Run("click UILantevia/subscribeSuccess/BtnOK", "wait 1");
 		Assert.True(Play.Visible("UICategory/claimGemsBtn"));
@@ -256,26 +268,26 @@ public class JobTests
 
 		// Registered but unpaid: choosing Solo again, and after a restart, reaches the subscribe screen.
 		Play.Run("click UICategory/partyBtnInactive", "click UICategory/soloBtnInactive", "wait 1");
-		Assert.True(Play.Visible("UILantevia/subscribe"));
+		Assert.True(Play.Visible("UILantevia/subscribeInApp"));
 		Play.Start(newInstall: false);
 		Play.Run("click UICategory/soloBtnInactive", "wait 1");
-		Assert.True(Play.Visible("UILantevia/subscribe"));
+		Assert.True(Play.Visible("UILantevia/subscribeInApp"));
 	}
 
 	[Fact]
 	public void TheSubscribeScreenAnswersUnpaid()
 	{
 		Play.OpenSubscribeScreen();
-		var redeem = Play.Find("UILantevia/subscribe/redeemCodeBtn").GetComponent<UnityEngine.UI.Button>();
+		var redeem = Play.Find("UILantevia/subscribeInApp/redeemCodeBtn").GetComponent<UnityEngine.UI.Button>();
 		Assert.False(redeem.interactable);
-		Play.Run("click UILantevia/subscribe/BtnSubmit", "wait 1");
-		Assert.True(Play.Visible("UILantevia/subscribe"));
-		Play.Run("click UILantevia/subscribe/BtnInApp", "wait 1");
-		Assert.Equal("Subscription failed. Try again.", Play.Text("UILantevia/subscribe/errorMsgText"));
-		Play.Run("type UILantevia/subscribe/redeemCodeField NOSUCHCODE");
+		Play.Run("click UILantevia/subscribeInApp/BtnSubmit", "wait 1");
+		Assert.True(Play.Visible("UILantevia/subscribeInApp"));
+		Play.Run("click UILantevia/subscribeInApp/BtnInApp", "wait 1");
+		Assert.Equal("Subscription failed. Try again.", Play.Text("UILantevia/subscribeInApp/errorMsgText"));
+		Play.Run("type UILantevia/subscribeInApp/redeemCodeField NOSUCHCODE");
 		Assert.True(redeem.interactable);
-		Play.Run("click UILantevia/subscribe/redeemCodeBtn", "wait 1");
-		Assert.Equal("Invalid code.", Play.Text("UILantevia/subscribe/errorMsgText"));
+		Play.Run("click UILantevia/subscribeInApp/redeemCodeBtn", "wait 1");
+		Assert.Equal("Invalid code.", Play.Text("UILantevia/subscribeInApp/errorMsgText"));
 		Assert.False(redeem.interactable);
 		Assert.False(LanteviaSDK.IsSubscribed());
 	}

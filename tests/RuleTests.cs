@@ -165,10 +165,25 @@ public class RuleTests
 	{
 		Play.OpenSubscribeScreen();
 		Play.Server.RedeemCodes.Add("GIFT1");
-		string log = Play.Log("type UILantevia/subscribe/redeemCodeField GIFT1", "click UILantevia/subscribe/redeemCodeBtn", "wait 1");
+		string log = Play.Log("type UILantevia/subscribeInApp/redeemCodeField GIFT1", "click UILantevia/subscribeInApp/redeemCodeBtn", "wait 1");
 		Assert.Contains("Subscribe -> SubscribeCheck", log);
 		Assert.Contains("SubscribeCheck -> Subscribe", log);
-		Assert.Equal("", Play.Text("UILantevia/subscribe/errorMsgText"));
+		Assert.Equal("", Play.Text("UILantevia/subscribeInApp/errorMsgText"));
+	}
+
+	// Insufficient load opens the no-load panel; an answer with no message leaves the panel answering.
+	[Fact]
+	public void TheSubscribePanelShowsNoLoadAndKeepsWorkingAfterAnUnmappedAnswer()
+	{
+		Play.OpenSubscribeScreen();
+		var subscribe = Play.Find("UILantevia/subscribeInApp").GetComponent<UILanteviaSubscribe>();
+		subscribe.QuerySubscribedCB(ResponseType.InsufficientLoad);
+		Play.Run("wait 0.5");
+		Assert.True(Play.Visible("UILantevia/subscribeNoLoad"));
+		Play.Run("click UILantevia/subscribeNoLoad/BtnOK", "wait 1");
+		Assert.True(Play.Visible("UILantevia/subscribeInApp"));
+		subscribe.QuerySubscribedCB(ResponseType.InvalidGameData);
+		Assert.Contains("Subscribe -> SubscribeCheck", Play.Log("wait 0.5", "click UILantevia/subscribeInApp/BtnSubmit", "wait 1"));
 	}
 
 	[Fact]
@@ -182,10 +197,16 @@ public class RuleTests
 			Assert.Equal(new[] { "Animals", "Remote" }, Play.Titles("featuredSVParent"));
 			Assert.Equal(new[] { "Food", "Sports" }, Play.Titles("unlockedSVParent"));
 			Assert.Equal(new[] { "Jobs" }, Play.Titles("lockedSVParent"));
+
+			// With no solo categories the party lists are still filled.
+			CategoriesConfig.Instance.enableLocalCategoriesSolo = false;
+			Play.Start();
+			Assert.Equal(new[] { "Animals", "Remote" }, Play.Titles("featuredSVParent"));
 		}
 		finally
 		{
 			CategoriesConfig.remoteCategories.Remove(remote);
+			CategoriesConfig.Instance.enableLocalCategoriesSolo = true;
 		}
 	}
 

@@ -339,7 +339,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Does its request when made (GET, or POST of a form); then isDone.</summary>
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly byte[] bytes;
@@ -375,5 +375,8 @@ namespace UnityEngine
 		public string text { get { return bytes == null ? string.Empty : Encoding.UTF8.GetString(bytes); } }
 
 		public Texture2D texture { get { return error != null ? null : new Texture2D(bytes) { name = url }; } }
+
+		/// <summary>Unity frees the request's native memory here; the stand-in holds none.</summary>
+		public void Dispose() { }
 	}
 }

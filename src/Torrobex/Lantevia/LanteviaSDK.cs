@@ -160,7 +160,7 @@ namespace Torrobex.Lantevia
 			WWWForm form = new WWWForm();
 			form.AddField("username", LanteviaConfig.Instance.Username);
 			form.AddField("password", LanteviaConfig.Instance.Password);
-			WWW w = new WWW(LanteviaConfig.Instance.URL + "token", form);
+			using WWW w = new WWW(LanteviaConfig.Instance.URL + "token", form);
 			yield return w;
 
 			ResponseType e = ResponseType.Error;
@@ -212,7 +212,7 @@ namespace Torrobex.Lantevia
 		// res is null when the request failed (Error)
 		static IEnumerator PostCR(string url, WWWForm form, Action<ResponseType, ResData> cb)
 		{
-			WWW w = new WWW(url, form);
+			using WWW w = new WWW(url, form);
 			yield return w;
 
 			ResponseType e = ResponseType.Error;

@@ -387,7 +387,7 @@ namespace Torrobex.Lantevia
 
 			activeSub = null;
 			if (LanteviaSDK.SupportsInAppSub())
-				activeSub = subscribe;
+				activeSub = subscribeInApp;
 			else
 				activeSub = subscribe;
 
@@ -409,10 +409,12 @@ namespace Torrobex.Lantevia
 		{
 			if (e == ResponseType.Success || e == ResponseType.NotSubscribed)
 				SetState(State.SubscribeCheck);
+			else if (e == ResponseType.InsufficientLoad)
+				SetState(State.SubscribeNoLoad);
 			else
 				HandleError(e);
 
-			if (activeSub != null)
+			if (activeSub != null && stateCurr != State.Subscribe)
 			{
 				activeSub.OnWait -= OnWaitEventTransparent;
 				activeSub.OnDone -= OnDoneSubscribe;
@@ -556,6 +558,7 @@ namespace Torrobex.Lantevia
 
 		void OnDoneSubscribeNoLoad()
 		{
+			subscribeNoLoad.OnOK -= OnDoneSubscribeNoLoad;
 			SetState(State.SubscribeCheck);
 		}
 
