@@ -207,7 +207,7 @@ public class UICategory : MonoBehaviour {
 			LanteviaSDK.QuerySubscribed (SPCheckGemsCB);
 		}
 		GameMgr.Instance.SetModeTab(true);
-		GameMgr.Instance.OpenRegGate(  );
+		GameMgr.Instance.OpenRegGate ();
 		AudioHelper.PlaySwitchModeSFX ();
 		Init (false);
 	}

@@ -76,7 +76,7 @@ public class UICheat : MonoBehaviour
 
     public void OnUIClick(string uiName)
     {
-        Torrobex.Game.UIMgr.Open(uiName);
+        UIMgr.Open(uiName);
     }
 
     public void OnClose()
@@ -101,7 +101,7 @@ public class UICheat : MonoBehaviour
 
     public void OnShowMbox()
     {
-        Torrobex.Game.UIMgr.Open("UIMysteryBox");
+        UIMgr.Open("UIMysteryBox");
 
         GameMgr.Instance.ToggleUICategory(false);
 
@@ -115,7 +115,7 @@ public class UICheat : MonoBehaviour
         // any.
         dict["isRealDebug"] = true;
 
-        Torrobex.Game.UIMgr.Open("UIMysteryBox", dict);
+        UIMgr.Open("UIMysteryBox", dict);
 
         GameMgr.Instance.ToggleUICategory(false);
 

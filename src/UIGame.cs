@@ -359,7 +359,7 @@ public class UIGame : MonoBehaviour {
 			textReadyCountdown.gameObject.SetActive (true);
 			textReadyCountdown.text = i.ToString ();
 
-			yield return new WaitForSeconds (1f); ;
+			yield return new WaitForSeconds (1f);
 		}
 
 		if (setReady != null) {

@@ -242,8 +242,6 @@ public class UIGameSolo : MonoBehaviour
 
 	private void CheckInput()
 	{
-		bool tempAnswer = true;
-
 		// check for inputs only when question has been shown already
 		if (doCheckInput == false) {
 			return;
@@ -258,12 +256,12 @@ public class UIGameSolo : MonoBehaviour
 		}
 
 		if (Input.GetKey(KeyCode.UpArrow)) {
-			setCorrect.SetActive((currentItem.belongsInCategory == tempAnswer));
-			setWrong.SetActive((currentItem.belongsInCategory != tempAnswer));
+			setCorrect.SetActive(currentItem.belongsInCategory);
+			setWrong.SetActive(!currentItem.belongsInCategory);
 		}
 		else if (Input.GetKey(KeyCode.DownArrow)) {
-			setCorrect.SetActive((currentItem.belongsInCategory != tempAnswer));
-			setWrong.SetActive((currentItem.belongsInCategory == tempAnswer));
+			setCorrect.SetActive(!currentItem.belongsInCategory);
+			setWrong.SetActive(currentItem.belongsInCategory);
 		}
 
 		if (Input.GetKeyUp(KeyCode.UpArrow)) {

@@ -28,9 +28,7 @@ public class UILabelGem : MonoBehaviour {
 
     void OnDataChanged()
     {
-        string s = string.Empty;
-
-        s = PlayerData.GetGems().ToString();
+        string s = PlayerData.GetGems().ToString();
 
         if (s != cachedStr) {
             text.text = s;

@@ -139,7 +139,7 @@ namespace Torrobex.Game
 
         public bool IsClose ()
         {
-            return currHash == CLOSE; ;
+            return currHash == CLOSE;
         }
 
         public bool IsClosing ()

@@ -92,7 +92,7 @@ namespace Torrobex.Game
                     return null;
                 }
 
-                GameObject newUI = GameObject.Instantiate (g) as GameObject;
+                GameObject newUI = GameObject.Instantiate (g);
 
                 if (newUI == null)
                 {

@@ -58,8 +58,7 @@ namespace Torrobex.Lantevia
 		public LogLevel logLevelGold;
 		public static bool CanLog(LogLevel level)
 		{
-			LogLevel min = LogLevel.Warning;
-			min = Instance.logLevelGold;
+			LogLevel min = Instance.logLevelGold;
 			return level <= min;
 		}
 
