@@ -1,4 +1,4 @@
-// The rules and branches the jobs rest on.
+// The rules and branches the features rest on.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

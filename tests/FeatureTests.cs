@@ -1,4 +1,4 @@
-// One test a job, played through the host's commands as a user would.
+// One test a feature, played through the host's commands as a user would.
 using System.Linq;
 using Torrobex.Game;
 using Torrobex.Lantevia;
@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class JobTests
+public class FeatureTests
 {
 	const string Featured = "UICategory/featuredSVParent/UICategoryEntry(Clone)";
 	const string Locked = "UICategory/lockedSVParent/UICategoryEntry(Clone)";
